@@ -13,6 +13,7 @@ namespace UnityEngine
         public float mass = 1f;
         public float inertia = 1f;
         public float gravityScale = 1f;
+        public float angularDrag = 0.05f;
         public Vector2 velocity;
         public float angularVelocity;
         public bool simulated = true;
@@ -48,7 +49,7 @@ namespace UnityEngine
             if (moves)
             {
                 velocity += (force / mass + Physics2D.gravity * gravityScale) * dt;
-                angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+                angularVelocity = (angularVelocity + torque / inertia * Mathf.Rad2Deg * dt) / (1 + dt * angularDrag);
                 transform.position = position + (Vector3)(velocity * dt);
                 transform.rotation = Quaternion.Euler(0, 0, angle + angularVelocity * dt);
             }
