@@ -16,10 +16,10 @@ public static class Scenes
     public static PlayerManager playerManagerPrefab;
 
     /// <summary>
-    /// A fresh engine: builds the prefabs, the lobby (build index 0), and the arena whenever the
-    /// game loads build index 1.
+    /// A fresh engine: builds the prefabs and the first scene (the lobby, unless told otherwise),
+    /// and then each scene that the game loads.
     /// </summary>
-    public static void Start(int seed = 1)
+    public static void Start(int firstScene = Lobby, int seed = 1)
     {
         Host.Reset();
         Random.InitState(seed);
@@ -29,7 +29,8 @@ public static class Scenes
             if (scene.buildIndex == Arena) BuildArena();
             else BuildLobby();
         };
-        BuildLobby();
+        if (firstScene == Arena) BuildArena();
+        else BuildLobby();
     }
 
     static GameObject Make(string name, GameObject parent = null, string tag = "Untagged", float x = 0, float y = 0)
@@ -207,20 +208,19 @@ public static class Scenes
         Add<AudioSource>(hullSound);
         Add<CollisionSoundToggle>(hullSound).audioCutoffDelay = 0.5f;
 
-        if (gunShip)
-        {
-            var burner = Add<Afterburner>(ship);
-            burner.forceMultiplier = 20;
-            burner.particleEffectObjs = new[] { Make("Burner", ship, x: -0.7f) };
-            Add<ParticleSystem>(burner.particleEffectObjs[0]);
-        }
-        else
+        // Ram reads both ships' Afterburner, so every ship has one; on spike ships the Spikes come
+        // first and are the special that PlayerController finds.
+        if (!gunShip)
         {
             var spikes = Add<Spikes>(ship);
             var spike = Make("Spike", ship, "Melee", 0.8f);
             spikes.colliders = new Collider2D[] { Add<BoxCollider2D>(spike) };
             spikes.spikeSprites = new[] { Add<SpriteRenderer>(spike) };
         }
+        var burner = Add<Afterburner>(ship);
+        burner.forceMultiplier = 20;
+        burner.particleEffectObjs = new[] { Make("Burner", ship, x: -0.7f) };
+        Add<ParticleSystem>(burner.particleEffectObjs[0]);
         return ship;
     }
 
