@@ -28,6 +28,9 @@ public class ShipTests
 
         Assert.Equal((-0.5f * before.x + 2) * 0.02f, body.velocity.x - before.x, 4);
         Assert.Equal(before.y, body.velocity.y, 4);
+        movement.SetAxis(1, 0);
+        Play.Frames(2, 0.02f);
+        Assert.Equal(before.y, body.velocity.y, 4);
         Play.Seconds(4, 0.02f);
         Assert.True(Play.Ship(1).transform.position.x > startX + 1);
         Assert.InRange(Play.Ship(1).transform.rotation.eulerAngles.z, 80, 100);
@@ -245,10 +248,14 @@ public class ShipTests
         Assert.True(health.dead && health.hp == 0);
         Assert.Contains(AudioManager.instance.killEvent, Play.Source(2).oneShots);
         Assert.False(ship.GetComponent<PlayerController>().controlsEnabled);
+        ship.GetComponent<PlayerController>().EnableControls();
+        Play.keys.dKey.value = 1;
+        Play.Frames();
+        Assert.Equal(0, ship.GetComponent<ShipMovement>().xAxis);
         Assert.Null(Play.Ship(1));
         Assert.Equal(6, Play.Count<DestroyAfterLifetime>());
         Assert.Single(Object.FindObjectsOfType<ExplosionController>());
-        Play.Frames(2);
+        Play.Frames();
         Assert.NotEqual(Vector3.zero, Object.FindObjectsOfType<CameraShake>()[0].transform.localPosition);
         Play.Frames(8);
         Assert.Null(gun.GetComponent<Joint2D>());

@@ -190,16 +190,15 @@ public class WorldTests
         Assert.True(Vector3.Distance(new Vector3(2, 1, 0), zoom.transform.position) < 0.01f);
         Assert.Equal(4 + 6 / zoom.m_Camera.aspect, zoom.m_Camera.orthographicSize, 3);
         Assert.Equal(zoom.m_Camera.orthographicSize, zoom.cameraPP.orthographicSize, 2);
-
-        right.transform.position = new Vector3(40, 0, 0);
-        Play.Seconds(3);
-        Assert.Equal(0, zoom.transform.position.x, 1);
-
         var follow = Object.FindObjectsOfType<cameraFollow>()[0];
         Assert.Equal(new Vector3(zoom.transform.position.x, zoom.transform.position.y, -1), follow.transform.position);
         var background = Object.FindObjectsOfType<BackgroundController>()[0];
         Assert.Equal(zoom.transform.position.x, background.transform.position.x, 3);
         Assert.Equal(Mathf.Repeat(-zoom.transform.position.x / 3, 20), background.layers[1].localPosition.x, 2);
+
+        right.transform.position = new Vector3(40, 0, 0);
+        Play.Seconds(3);
+        Assert.Equal(0, zoom.transform.position.x, 1);
         zoom.SetStartPositionAndSize();
         Assert.Equal(new Vector3(18, 0, 0), zoom.transform.position);
     }
