@@ -3,6 +3,7 @@
 // scripts), then plays a short match through the devices alone, reporting contacts when its
 // objects come close, and prints what the game computed.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -124,7 +125,7 @@ public static class Program
 
     // The host's part of collision detection: bullets touch ships they come near, and a new
     // explosion touches everything within its reach.
-    static readonly System.Collections.Generic.HashSet<GameObject> exploded = new System.Collections.Generic.HashSet<GameObject>();
+    static readonly HashSet<GameObject> exploded = new HashSet<GameObject>();
 
     static void Hits()
     {

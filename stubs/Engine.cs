@@ -57,7 +57,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1f;
-        public AudioClip clip;
         public bool isPlaying;
         /// <summary>The clips asked for with PlayOneShot, in order.</summary>
         public readonly List<AudioClip> oneShots = new List<AudioClip>();

@@ -94,8 +94,6 @@ namespace UnityEngine.Experimental.Input
     public class InputAction
     {
         public string name { get; internal set; }
-        internal InputActionMap map;
-        public bool enabled => map.enabled;
     }
 
     public class InputActionMap
@@ -115,7 +113,7 @@ namespace UnityEngine.Experimental.Input
         public InputActionMap Clone()
         {
             var copy = new InputActionMap { name = name };
-            foreach (var a in actions) copy.actions.Add(new InputAction { name = a.name, map = copy });
+            foreach (var a in actions) copy.actions.Add(new InputAction { name = a.name });
             return copy;
         }
     }
@@ -135,7 +133,7 @@ namespace UnityEngine.Experimental.Input
             foreach (var m in root.GetProperty("maps").EnumerateArray())
             {
                 var map = new InputActionMap { name = m.GetProperty("name").GetString() };
-                foreach (var a in m.GetProperty("actions").EnumerateArray()) map.actions.Add(new InputAction { name = a.GetProperty("name").GetString(), map = map });
+                foreach (var a in m.GetProperty("actions").EnumerateArray()) map.actions.Add(new InputAction { name = a.GetProperty("name").GetString() });
                 asset.maps.Add(map);
             }
             asset.controlSchemes = root.TryGetProperty("controlSchemes", out var schemes)

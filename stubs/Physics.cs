@@ -64,15 +64,9 @@ namespace UnityEngine
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = new Vector2(1, 1);
-    }
+    public class BoxCollider2D : Collider2D { }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-    }
+    public class CircleCollider2D : Collider2D { }
 
     public struct ContactPoint2D
     {
@@ -83,15 +77,12 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
-        public Rigidbody2D otherRigidbody => otherCollider.attachedRigidbody;
         public Vector2 relativeVelocity { get; }
         readonly ContactPoint2D contact;
 
         internal Collision2D(Collider2D self, Collider2D other, Vector2 point)
         {
-            otherCollider = self;
             collider = other;
             relativeVelocity = Velocity(other) - Velocity(self);
             contact = new ContactPoint2D { point = point };
@@ -113,7 +104,6 @@ namespace UnityEngine
     public class AnchoredJoint2D : Joint2D
     {
         public Vector2 anchor;
-        public Vector2 connectedAnchor;
         public bool autoConfigureConnectedAnchor = true;
     }
 

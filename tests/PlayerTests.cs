@@ -221,7 +221,7 @@ public class PlayerTests
             new[] { input.Player.Shoot, input.Player.Harpoon, input.Player.Movement, input.Player.Rotation }.Select(a => a.name));
         Assert.Equal(("Kbm", "Gamepad"), (input.KbmScheme.name, input.GamepadScheme.name));
         input.Player.Enable();
-        Assert.True(input.Player.enabled && input.Player.Shoot.enabled);
+        Assert.True(input.Player.enabled);
 
         input.MakePrivateCopyOfActions();
         Assert.NotSame(asset, input.asset);
