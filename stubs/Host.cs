@@ -122,11 +122,10 @@ namespace UnityEngine
 
         internal static List<GameObject> SceneObjects() => roots.ToArray().SelectMany(Tree).ToList();
 
-        static List<MonoBehaviour> Live()
-        {
-            return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
-                .Where(c => c.enabled && !c.destroyed).ToList();
-        }
+        /// <summary>The components of a type on the scene's active objects.</summary>
+        internal static List<T> Active<T>() => SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+
+        static List<MonoBehaviour> Live() => Active<MonoBehaviour>().Where(c => c.enabled && !c.destroyed).ToList();
 
         internal static void Awake(Component c)
         {

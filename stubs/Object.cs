@@ -33,10 +33,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, position, rotation);
 
         /// <summary>Every live component of the type on an active scene object.</summary>
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Host.SceneObjects().Where(g => g.activeInHierarchy && !g.destroyed).SelectMany(g => g.components.OfType<T>()).ToArray();
-        }
+        public static T[] FindObjectsOfType<T>() where T : Object => Host.Active<T>().ToArray();
 
         // A plain asset is copied field by field; an asset with deeper state overrides this.
         protected internal virtual Object CloneAsset() => (Object)MemberwiseClone();

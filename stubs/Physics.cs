@@ -159,15 +159,14 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
-            return Host.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>())
-                .Where(c => c.enabled && ((Vector2)c.transform.position - point).magnitude <= radius).ToArray();
+            return Host.Active<Collider2D>().Where(c => c.enabled && ((Vector2)c.transform.position - point).magnitude <= radius).ToArray();
         }
 
         // Bodies move in world space, each from where it stood at the start of the step, so a
         // body under another body is not dragged along by it.
         internal static void Step(float dt)
         {
-            var bodies = Host.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList();
+            var bodies = Host.Active<Rigidbody2D>();
             var poses = bodies.Select(b => (b.transform.position, b.transform.rotation.eulerAngles.z)).ToList();
             for (int i = 0; i < bodies.Count; i++) bodies[i].Integrate(dt, poses[i].position, poses[i].z);
         }
