@@ -45,6 +45,10 @@ public class PlayerController : MonoBehaviour
         {
             movement.SetAxis(x, y);
         }
+        else
+        {
+            movement.SetAxis(0, 0);
+        }
     }
 
     void Aim(float x, float y)
@@ -63,12 +67,10 @@ public class PlayerController : MonoBehaviour
         }
     }
 
+    // Letting go always stops the weapon, so a looping one falls silent even with controls off.
     void StopShooting()
     {
-        if (controlsEnabled)
-        {
-            weapon.StopShooting();
-        }
+        weapon.StopShooting();
     }
 
     void UseSpecial()

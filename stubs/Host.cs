@@ -94,8 +94,11 @@ namespace UnityEngine
             }
             else
             {
-                SendContact(a, "OnCollision" + phase + "2D", new Collision2D(a, b, at));
-                SendContact(b, "OnCollision" + phase + "2D", new Collision2D(b, a, at));
+                // Both sides are worked out before either is told.
+                var toA = new Collision2D(a, b, at);
+                var toB = new Collision2D(b, a, at);
+                SendContact(a, "OnCollision" + phase + "2D", toA);
+                SendContact(b, "OnCollision" + phase + "2D", toB);
             }
             return true;
         }

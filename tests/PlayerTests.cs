@@ -118,12 +118,23 @@ public class PlayerTests
     public void Stopping_player_controls_turns_every_ship_off_stops_rumble_and_later_ships_arrive_off()
     {
         Play.Match();
+        var looping = Play.Of<Weapon>(1).GetComponent<AudioSource>();
         Play.pad.SetMotorSpeeds(1, 1);
+        Play.pad.leftStick.x.value = 1;
+        Play.pad.leftStick.y.value = 0.2f;
+        Play.mouse.leftButton.value = 1;
+        Play.Frames();
         Respawn.instance.StopPlayerControls();
 
         Assert.False(Play.Ship(0).GetComponent<PlayerController>().controlsEnabled);
         Assert.False(Play.Ship(1).GetComponent<PlayerController>().controlsEnabled);
         Assert.Equal(0, Play.pad.lowFrequencyMotorSpeed + Play.pad.highFrequencyMotorSpeed);
+        Play.Frames(30);
+        Assert.Equal(0, Play.Ship(0).GetComponent<ShipMovement>().xAxis);
+        Assert.True(looping.enabled);
+        Play.mouse.leftButton.value = 0;
+        Play.Frames();
+        Assert.False(looping.enabled);
         Play.Ship(0).GetComponent<Health>().TakeDamage(100, null);
         Play.Frames(400, 0.02f);
         Assert.False(Play.Ship(0).GetComponent<PlayerController>().controlsEnabled);
