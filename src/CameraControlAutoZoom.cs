@@ -110,9 +110,8 @@ public class CameraControlAutoZoom : MonoBehaviour
         // Find the required size based on the desired position and smoothly transition to that size.
         m_DesiredSize = FindRequiredSize();
         m_Camera.orthographicSize = Mathf.SmoothDamp(m_Camera.orthographicSize, m_DesiredSize, ref m_ZoomSpeed, m_DampTime);
-        // This shares m_ZoomSpeed and reads the size just set, so the second camera follows one
-        // step behind the first.
-        cameraPP.orthographicSize = Mathf.SmoothDamp(m_Camera.orthographicSize, m_DesiredSize, ref m_ZoomSpeed, m_DampTime);
+        // The second camera takes the size just set, so both show the same view.
+        cameraPP.orthographicSize = m_Camera.orthographicSize;
     }
 
 

@@ -12,6 +12,7 @@ public class CollisionSoundToggle : MonoBehaviour
     AudioSource aSource;
 
     public float audioCutoffDelay;
+    int contacts;
 
     void Awake()
     {
@@ -30,6 +31,7 @@ public class CollisionSoundToggle : MonoBehaviour
         if (collision.gameObject != transform.parent.gameObject)
         {
             // New contact cancels any pending mute.
+            contacts++;
             StopAllCoroutines();
             aSource.volume = 1;
         }
@@ -39,6 +41,7 @@ public class CollisionSoundToggle : MonoBehaviour
     {
         if (collision.gameObject != transform.parent.gameObject)
         {
+            contacts++;
             StopAllCoroutines();
             aSource.volume = 1;
         }
@@ -46,12 +49,14 @@ public class CollisionSoundToggle : MonoBehaviour
 
     private void OnCollisionExit2D(Collision2D collision)
     {
-        // Every exit starts a new delay, even while other contacts are still going on.
-        StartCoroutine("DelayedAudioCutoff");
+        // The delay starts once the last contact other than the parent has ended.
+        if (collision.gameObject != transform.parent.gameObject && --contacts == 0)
+            StartCoroutine("DelayedAudioCutoff");
     }
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        StartCoroutine("DelayedAudioCutoff");
+        if (collision.gameObject != transform.parent.gameObject && --contacts == 0)
+            StartCoroutine("DelayedAudioCutoff");
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -56,8 +57,8 @@ public class Health : MonoBehaviour {
         for (int i = 0; i < Mathf.Max(parts.Length, armorParts.Length); i++) {
             partIndexes.Add(i);
         }
-        // Random comparisons shuffle the order in which parts are released.
-        partIndexes.Sort(RandomSort);
+        // Random keys shuffle the order in which parts are released.
+        partIndexes = partIndexes.OrderBy(i => Random.value).ToList();
         shipColliders = GetComponentsInChildren<Collider2D>();
         
         maxHp = hp;

@@ -18,10 +18,13 @@ public class Respawn : MonoBehaviour
     public PlayerManager playerManager;
     void Start()
     {
-        // Only the first Respawn in the scene registers. Later ones remove only this component.
+        // Only the first Respawn in the scene registers. Later ones switch off, remove this
+        // component and do nothing more.
         if (instance != null)
         {
+            enabled = false;
             Destroy(this);
+            return;
         }
         else
         {

@@ -16,8 +16,7 @@ public class Sparks : MonoBehaviour
 
     bool CheckVelocity()
     {
-        // Uses |vx + vy| rather than speed, so a velocity of (1, -1) counts as 0.
-        if (rb2d != null && (Mathf.Abs(rb2d.velocity.x + rb2d.velocity.y) >= frictionVelocity))
+        if (rb2d != null && rb2d.velocity.magnitude >= frictionVelocity)
         {
             return true;
         }

@@ -89,9 +89,11 @@ public class Weapon : MonoBehaviour {
             audioSource.enabled = false;
 
             ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>();
-            // Only the first child particle system is silenced, while Shoot plays all of them.
-            var emission = particles[0].emission;
-            emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+            // Every child particle system is silenced, as Shoot plays all of them.
+            for (int i = 0; i < particles.Length; i ++) {
+                var emission = particles[i].emission;
+                emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+            }
         }
     }
 

@@ -91,6 +91,14 @@ public class PlayerTests
             Assert.Same(ship.transform, Respawn.instance.cameraControlAutoZoom.m_Targets[slot]);
         }
         Assert.NotEqual(Play.Ship(0).transform.position, Play.Ship(1).transform.position);
+
+        ScoreManager.instance.AddScore(players[0], 5);
+        var first = Respawn.instance;
+        new GameObject("Second").AddComponent<Respawn>().cameraControlAutoZoom = first.cameraControlAutoZoom;
+        Play.Frames(2);
+        Assert.Same(first, Assert.Single(Object.FindObjectsOfType<Respawn>()));
+        Assert.Equal(2, Play.Count<PlayerController>());
+        Assert.Equal(5, Play.Score(players[0]));
     }
 
     [Fact]

@@ -151,6 +151,10 @@ public class WorldTests
         Assert.Equal(0, second.GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier);
         Play.Seconds(2.1f);
         Assert.True(sparks == null && second == null);
+
+        body.velocity = new Vector2(2, -2);
+        Host.Contact(Play.Col(ship), wall);
+        Assert.True(ship.GetComponent<Sparks>().sparkPSObjects.ContainsKey(wall.gameObject));
     }
 
     [Fact]
@@ -186,6 +190,8 @@ public class WorldTests
         left.transform.position = new Vector3(-4, 0, 0);
         right.transform.position = new Vector3(8, 2, 0);
         zoom.m_Targets = new[] { left.transform, right.transform };
+        Play.Frames(5);
+        Assert.Equal(zoom.m_Camera.orthographicSize, zoom.cameraPP.orthographicSize);
         Play.Seconds(3);
         Assert.True(Vector3.Distance(new Vector3(2, 1, 0), zoom.transform.position) < 0.01f);
         Assert.Equal(4 + 6 / zoom.m_Camera.aspect, zoom.m_Camera.orthographicSize, 3);
